@@ -14,7 +14,7 @@ namespace Oblatix.ManicTime.Mtc
         {
             var commandTypes = FindCommandTypes(Assembly.GetExecutingAssembly());
             commandTypes.Each(t => builder.RegisterType(t));
-            builder.Register(c => new CommandFactory(commandTypes, c.Resolve)).SingleInstance();
+            builder.Register(c => new CommandFactory(commandTypes, c.Resolve<IComponentContext>().Resolve)).SingleInstance();
 
             builder.RegisterType<BackupService>().SingleInstance();
         }

@@ -1,0 +1,7 @@
+namespace Oblatix.ManicTime.Shared.Ioc
+{
+    public interface IModuleConfigurator
+    {
+        void Configure();
+    }
+}
