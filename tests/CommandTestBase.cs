@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using Autofac;
 using Oblatix.ManicTime.Common;
 using Oblatix.ManicTime.Common.Backup;
