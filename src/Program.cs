@@ -5,7 +5,6 @@ using Autofac;
 using Oblatix.ManicTime.Common;
 using Oblatix.ManicTime.Mtc.Commands;
 using Oblatix.ManicTime.Mtc.Outputs;
-using Oblatix.ManicTime.Shared;
 using Oblatix.ManicTime.Shared.Helpers;
 using Oblatix.ManicTime.Shared.Ioc;
 using Oblatix.ManicTime.Shared.Ioc.Autofac;

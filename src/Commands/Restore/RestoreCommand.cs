@@ -5,7 +5,6 @@ namespace Oblatix.ManicTime.Mtc.Commands.Restore
     using System.IO;
     using System.Threading;
     using Common;
-    using Outputs;
     using Shared.Logging;
 
     public class RestoreCommand : ICommand

@@ -1,7 +1,4 @@
-using System;
 using System.Linq;
-using Oblatix.ManicTime.Common;
-using Oblatix.ManicTime.Shared.Helpers;
 
 namespace Oblatix.ManicTime.Mtc.Commands.Restore
 {
